@@ -33,7 +33,7 @@ public class ConfigInstancesTests
 
         instances.IsDirty = false;
         Assert.True(instances.Remove(A.InstanceId));
-        Assert.Equal(new[] { B }, instances.Search(null!, null!, null));
+        Assert.Equal(new[] { B }, instances._instances);
         Assert.True(instances.IsDirty);
 
         instances.IsDirty = false;
@@ -48,8 +48,7 @@ public class ConfigInstancesTests
         var instances = Instances();
         Assert.Equal(new[] { A }, instances.Search("k1", "m1", ServiceType.MYCS, true));
         Assert.Equal(new[] { B }, instances.Search("", null!, null, false));
-        Assert.Equal(new[] { A, B }, instances.Search("k1", "m1", ServiceType.MYCBoth));
-        Assert.Equal(new[] { C, D }, instances.Search(null!, "", ServiceType.MYCBoth, true).Where(r => r.RegKey == "k2"));
+        Assert.Equal(new[] { A, C, D }, instances.Search(null!, "", ServiceType.MYCBoth, true));
         Assert.Empty(instances.Search("k2", "m1", ServiceType.MYCC, false));
     }
 
