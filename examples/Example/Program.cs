@@ -50,9 +50,9 @@ instances.Add(new MYCConfigInstanceRow { InstanceId = Guid.NewGuid(), RegKey = "
 Console.WriteLine($"Instances: {instances.Count}, enabled for reg-1: {instances.Search("reg-1", "", null, true).Count()}, " +
                   $"MYCC on machine-1: {instances.Search("machine-1", ServiceType.MYCC).Count()}, removed: {instances.Remove(row.InstanceId)}, dirty: {instances.IsDirty}");
 
-// 9. Message contracts, carried as JSON.
+// 9. Message contracts, carried as JSON (DeepCopy is a JSON round trip).
 var register = new cRegister_S { UniqueMachineID = "machine-1", Role = ServiceType.MYCC, Key = "reg-1", ClientTimeStamp = DateTime.UtcNow };
 var crash = new CrashReport(DateTime.UtcNow.ToString("o"), "InvalidOperationException", "at Example.Main()",
     new AssemblyVersions("1.0.0.0", "1.0.0", "example.pdb", new DateTime(2026, 12, 1)), Environment.OSVersion.ToString(), new List<string> { "MYCCommon.dll" }, "Program.cs", 1);
-Console.WriteLine($"Register request: {JsonConvert.SerializeObject(JsonConvert.DeserializeObject<cRegister_S>(JsonConvert.SerializeObject(register)))}");
-Console.WriteLine($"Crash report: {JsonConvert.SerializeObject(JsonConvert.DeserializeObject<CrashReport>(JsonConvert.SerializeObject(crash)))}");
+Console.WriteLine($"Register request: {JsonConvert.SerializeObject(register.DeepCopy())}");
+Console.WriteLine($"Crash report: {JsonConvert.SerializeObject(crash.DeepCopy())}");
