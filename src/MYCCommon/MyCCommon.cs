@@ -32,12 +32,12 @@ public static class MemoryInfo
         // Length must hold the struct size before the call, or GlobalMemoryStatusEx fails.
         var memStatus = new MemoryStatusEx
         {
-            Length = (uint)System.Runtime.InteropServices.Marshal.SizeOf<MemoryStatusEx>()
+            Length = (uint)Marshal.SizeOf<MemoryStatusEx>()
         };
 
         if (!GlobalMemoryStatusEx(ref memStatus))
         {
-            throw new System.InvalidOperationException("Failed to retrieve memory information.");
+            throw new InvalidOperationException("Failed to retrieve memory information.");
         }
 
         // The value is in bytes. For example, 16 GiB reads as 17179869184.
